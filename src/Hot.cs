@@ -2,6 +2,7 @@ using System;
 using System.Reflection;
 using LitJson;
 using UnityEngine;
+using Ionic.Zlib;
 
 namespace Shell
 {

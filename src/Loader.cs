@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using LitJson;
 using UnityEngine;
+using Ionic.Zlib;
 using System.Text;
 
 namespace Shell

@@ -187,7 +187,7 @@ namespace Shell
         public MsgBox()
         {
         }
-        public static void Create(string msg, string ok, Action cbk)
+        public static void Create(string msg, string ok, Action cbk = null)
         {
             if (_confirm != null)
             {

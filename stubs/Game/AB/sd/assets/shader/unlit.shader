@@ -1,0 +1,4 @@
+// stand-in shader source
+Shader "Unlit/Texture"
+{
+}

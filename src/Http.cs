@@ -21,6 +21,7 @@ namespace Shell
         {
             _dic = new Dictionary<string, string>();
             _url = url;
+            _isGET = isGet;
             _needEncodeURL = _isGET;
         }
 

@@ -11,6 +11,7 @@ namespace com.ld.imp
     {
         public static string logic2Native(string json)
         {
+            Console.WriteLine("SDKImp.logic2Native " + json);
             string cmd = (string)JsonNode.Parse(json)["cmd"];
             if (cmd == "getVersionInfo")
             {
@@ -28,7 +29,6 @@ namespace com.ld.imp
                 GameObject.Find("/Global").SendMessage("Native2Logic", "{\"cmd\":\"nativeOK\"}");
                 return string.Empty;
             }
-            Console.WriteLine("SDKImp: " + json);
             return string.Empty;
         }
 

@@ -21,6 +21,11 @@ static class Host
     public static GameObject Scene(bool started)
     {
         Reset();
+        return Build(started);
+    }
+
+    public static GameObject Build(bool started)
+    {
         GameObject global = new GameObject("Global");
         global.AddComponent<ThreadMB>();
         GameObject canvas = new GameObject("Canvas");

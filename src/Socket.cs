@@ -25,7 +25,7 @@ namespace Shell
             _ws.OnClose += OnClose;
             _ws.OnError += OnError;
             _ws.OnMessage += OnMessage;
-            _ws.ConnectAsync();
+            ThreadMB.RunAsync(_ws.Connect);
         }
 
         private void OnOpen(System.Object sender, EventArgs e)
@@ -93,7 +93,7 @@ namespace Shell
             onClose = null;
             onError = null;
             onMessage = null;
-            _ws.CloseAsync();
+            ThreadMB.RunAsync(_ws.Close);
             _ws = null;
         }
 
@@ -103,7 +103,19 @@ namespace Shell
             {
                 return;
             }
-            _ws.SendAsync(ba.buffer, SeneResult);
+            WebSocket ws = _ws;
+            ThreadMB.RunAsync(() =>
+            {
+                try
+                {
+                    ws.Send(ba.buffer);
+                    SeneResult(true);
+                }
+                catch (Exception)
+                {
+                    SeneResult(false);
+                }
+            });
         }
 
         void SeneResult(bool r)

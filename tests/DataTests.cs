@@ -116,8 +116,12 @@ public class DataTests
     }
 
     [Fact]
-    public void CloneToFitAppendsCrc16()
+    public void CloneToFitAppendsCrc16AndFilesGetZlibsCrc32()
     {
+        string file = Path.GetTempFileName();
+        File.WriteAllText(file, "123456789");
+        Assert.Equal("3421780262", CRC32.GetCRC32(file));
+
         ByteArray ba = new ByteArray();
         ba.AllocBuffer(64);
         ba.WriteBytes(Encoding.ASCII.GetBytes("123456789"));

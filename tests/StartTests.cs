@@ -23,16 +23,11 @@ public class StartTests : IDisposable
         return Path.Combine(dir, "stubs", "Game");
     }
 
-    static void Pack(string dll, string dir)
-    {
-        Packer.Pack(GameDir(), dll, dir);
-    }
-
     /// <summary>Packs, serves and builds the start scene; the server is started when up.</summary>
     void Boot(bool up = true, Action beforeScene = null)
     {
         Host.Reset();
-        Pack(Path.Combine(AppContext.BaseDirectory, "GameLogic.dll"), Host.Dir);
+        Packer.Pack(GameDir(), Path.Combine(AppContext.BaseDirectory, "GameLogic.dll"), Host.Dir);
         _server = new UpdateServer(Host.Dir + "/server", 0);
         _server.Start();
         if (!up)
@@ -171,7 +166,7 @@ public class StartTests : IDisposable
         Assert.True(Engine.RunUntil(Started, 30));
         string dll = Host.Dir + "/GameLogic2.dll";
         File.WriteAllBytes(dll, File.ReadAllBytes(Path.Combine(AppContext.BaseDirectory, "GameLogic.dll")).Concat(new byte[] { 1 }).ToArray());
-        Pack(dll, Host.Dir + "/v2");
+        Packer.Pack(GameDir(), dll, Host.Dir + "/v2");
         Directory.Delete(Host.Dir + "/server", true);
         Directory.Move(Host.Dir + "/v2/server", Host.Dir + "/server");
         bool quit = false;

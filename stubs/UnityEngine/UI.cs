@@ -27,21 +27,35 @@ namespace UnityEngine.UI
 
     public class VertexHelper
     {
-        List<UIVertex> _verts = new List<UIVertex>();
+        internal List<UIVertex> verts = new List<UIVertex>();
 
         public int currentVertCount
         {
-            get { return _verts.Count; }
+            get { return verts.Count; }
         }
 
         public void Clear()
         {
-            _verts.Clear();
+            verts.Clear();
         }
 
         public void AddVert(UIVertex v)
         {
-            _verts.Add(v);
+            verts.Add(v);
+        }
+
+        /// <summary>Four vertices, clockwise from the corner (x, y) to the one across (x + w, y + h).</summary>
+        internal static void AddQuad(List<UIVertex> verts, float x, float y, float w, float h, Color color)
+        {
+            float[] xs = { x, x + w, x + w, x };
+            float[] ys = { y, y, y + h, y + h };
+            for (int i = 0; i < 4; i++)
+            {
+                UIVertex v = new UIVertex();
+                v.position = new Vector3(xs[i], ys[i]);
+                v.color = color;
+                verts.Add(v);
+            }
         }
     }
 
@@ -83,15 +97,7 @@ namespace UnityEngine.UI
         {
             vh.Clear();
             Rect r = ((RectTransform)transform).rect;
-            float[] xs = { r.x, r.x + r.width, r.x + r.width, r.x };
-            float[] ys = { r.y, r.y, r.y + r.height, r.y + r.height };
-            for (int i = 0; i < 4; i++)
-            {
-                UIVertex v = new UIVertex();
-                v.position = new Vector3(xs[i], ys[i]);
-                v.color = color;
-                vh.AddVert(v);
-            }
+            VertexHelper.AddQuad(vh.verts, r.x, r.y, r.width, r.height, color);
         }
     }
 
@@ -124,16 +130,7 @@ namespace UnityEngine.UI
                 int line = 0, col = 0;
                 foreach (char c in text)
                 {
-                    float x = col * fontSize, y = -line * fontSize;
-                    float[] xs = { x, x + fontSize, x + fontSize, x };
-                    float[] ys = { y, y, y - fontSize, y - fontSize };
-                    for (int i = 0; i < 4; i++)
-                    {
-                        UIVertex v = new UIVertex();
-                        v.position = new Vector3(xs[i], ys[i]);
-                        v.color = color;
-                        verts.Add(v);
-                    }
+                    VertexHelper.AddQuad(verts, col * fontSize, -line * fontSize, fontSize, -fontSize, color);
                     col++;
                     if (c == '\n')
                     {

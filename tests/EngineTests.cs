@@ -80,19 +80,17 @@ public class EngineTests
         MsgBox.Create("Second", "No");
         Transform canvas = GameObject.Find("/Global/Canvas").transform;
         Assert.Equal(1, canvas.childCount);
-        GameObject box = GameObject.Find("/Global/Canvas/Confirm");
-        Assert.Equal("Hello", box.transform.Find("Text").GetComponent<Text>().text);
-        Assert.Equal("OK", box.transform.Find("Button/Text").GetComponent<Text>().text);
-        box.transform.Find("Button").GetComponent<MsgOnPointerClick>().OnPointerClick(new PointerEventData());
+        Assert.Equal("Hello", Host.BoxText("Confirm"));
+        Assert.Equal("OK", GameObject.Find("/Global/Canvas/Confirm/Button/Text").GetComponent<Text>().text);
+        Host.Click("Confirm");
         Engine.Step();
         Assert.Equal(1, clicks);
         Assert.Null(GameObject.Find("/Global/Canvas/Confirm"));
 
         MsgBox.Create("Again", "OK");
         MsgBox.ShowError("boom", "trace");
-        GameObject error = GameObject.Find("/Global/Canvas/Error");
-        Assert.StartsWith("boom(", error.transform.Find("Text").GetComponent<Text>().text);
-        Assert.True(error.GetComponent<Canvas>().sortingOrder > GameObject.Find("/Global/Canvas/Confirm").GetComponent<Canvas>().sortingOrder);
+        Assert.StartsWith("boom(", Host.BoxText("Error"));
+        Assert.True(GameObject.Find("/Global/Canvas/Error").GetComponent<Canvas>().sortingOrder > GameObject.Find("/Global/Canvas/Confirm").GetComponent<Canvas>().sortingOrder);
     }
 
     [Fact]

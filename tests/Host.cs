@@ -35,4 +35,17 @@ static class Host
         fw.enabled = started;
         return global;
     }
+
+    /// <summary>The text of the message box of that name under /Global/Canvas, null when none is open.</summary>
+    public static string BoxText(string name)
+    {
+        GameObject box = GameObject.Find("/Global/Canvas/" + name);
+        return box == null ? null : box.transform.Find("Text").GetComponent<UnityEngine.UI.Text>().text;
+    }
+
+    /// <summary>Clicks the button of the message box of that name.</summary>
+    public static void Click(string name)
+    {
+        GameObject.Find("/Global/Canvas/" + name).transform.Find("Button").GetComponent<MsgOnPointerClick>().OnPointerClick(null);
+    }
 }

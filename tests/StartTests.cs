@@ -44,17 +44,6 @@ public class StartTests : IDisposable
         return Framework.s_hot != null && Framework.s_hot.logicStarted;
     }
 
-    static string BoxText(string name)
-    {
-        GameObject box = GameObject.Find("/Global/Canvas/" + name);
-        return box == null ? null : box.transform.Find("Text").GetComponent<Text>().text;
-    }
-
-    static void Click(string name)
-    {
-        GameObject.Find("/Global/Canvas/" + name).transform.Find("Button").GetComponent<MsgOnPointerClick>().OnPointerClick(null);
-    }
-
     public void Dispose()
     {
         if (_server != null)
@@ -104,10 +93,10 @@ public class StartTests : IDisposable
             org = File.ReadAllText(file);
             File.WriteAllText(file, org.Replace("}", ",\"maintaining\":\"true\"}"));
         });
-        Assert.True(Engine.RunUntil(() => BoxText("Confirm") != null, 20));
-        Assert.Equal("The server is under maintenance", BoxText("Confirm"));
+        Assert.True(Engine.RunUntil(() => Host.BoxText("Confirm") != null, 20));
+        Assert.Equal("The server is under maintenance", Host.BoxText("Confirm"));
         File.WriteAllText(file, org);
-        Click("Confirm");
+        Host.Click("Confirm");
         Assert.True(Engine.RunUntil(Started, 30));
     }
 
@@ -115,11 +104,11 @@ public class StartTests : IDisposable
     public void ServerDownShowsNetErrorAndRetryGoesOnOnceUp()
     {
         Boot(false);
-        Assert.True(Engine.RunUntil(() => BoxText("Confirm") != null, 20));
-        Assert.Equal("Network error, please check your connection(1,0,1)", BoxText("Confirm"));
+        Assert.True(Engine.RunUntil(() => Host.BoxText("Confirm") != null, 20));
+        Assert.Equal("Network error, please check your connection(1,0,1)", Host.BoxText("Confirm"));
         _server = new UpdateServer(Host.Dir + "/server", _server.Port);
         _server.Start();
-        Click("Confirm");
+        Host.Click("Confirm");
         Assert.True(Engine.RunUntil(Started, 30));
     }
 
@@ -131,9 +120,9 @@ public class StartTests : IDisposable
             foreach (string f in Directory.GetFiles(Host.Dir + "/server/cdn/0/Cfg", "cfg1_*"))
                 File.WriteAllText(f, "corrupt");
         });
-        Assert.True(Engine.RunUntil(() => BoxText("Confirm") != null, 20));
-        Assert.StartsWith("Network error, please check your connection(1,0,Cfg/cfg1.bin,", BoxText("Confirm"));
-        Assert.Contains("crc error", BoxText("Confirm"));
+        Assert.True(Engine.RunUntil(() => Host.BoxText("Confirm") != null, 20));
+        Assert.StartsWith("Network error, please check your connection(1,0,Cfg/cfg1.bin,", Host.BoxText("Confirm"));
+        Assert.Contains("crc error", Host.BoxText("Confirm"));
         Assert.False(Started());
     }
 
@@ -141,9 +130,9 @@ public class StartTests : IDisposable
     public void RawSmallConfigWithAMissingFileShowsTheFileErrorBox()
     {
         Boot(true, () => FileMgr.SaveToFile(Host.Dir + "/save/LDCache/LDRaw/SmallConfig.txt", "{\"crcBigConfig\":\"1\",\"crcResList\":\"2\"}"));
-        Assert.True(Engine.RunUntil(() => BoxText("Confirm") != null, 20));
-        Assert.Equal("File error, please try again", BoxText("Confirm"));
-        Click("Confirm");
+        Assert.True(Engine.RunUntil(() => Host.BoxText("Confirm") != null, 20));
+        Assert.Equal("File error, please try again", Host.BoxText("Confirm"));
+        Host.Click("Confirm");
         Assert.True(Engine.RunUntil(Started, 30));
     }
 
@@ -152,10 +141,10 @@ public class StartTests : IDisposable
     {
         Boot();
         Engine.Reachability = NetworkReachability.ReachableViaCarrierDataNetwork;
-        Assert.True(Engine.RunUntil(() => BoxText("Confirm") != null, 20));
-        Assert.Matches(@"^No Wi-Fi\. The update needs [0-9.]+(B|KB)\. Continue\?$", BoxText("Confirm"));
+        Assert.True(Engine.RunUntil(() => Host.BoxText("Confirm") != null, 20));
+        Assert.Matches(@"^No Wi-Fi\. The update needs [0-9.]+(B|KB)\. Continue\?$", Host.BoxText("Confirm"));
         Assert.False(File.Exists(FileMgr.GetCacheRawPath() + "/AB/img/item"));
-        Click("Confirm");
+        Host.Click("Confirm");
         Assert.True(Engine.RunUntil(Started, 30));
     }
 
@@ -172,9 +161,9 @@ public class StartTests : IDisposable
         bool quit = false;
         Application.quitting += () => quit = true;
         Framework.Restart();
-        Assert.True(Engine.RunUntil(() => BoxText("Confirm") != null, 20));
-        Assert.Equal("The game was updated and will reload", BoxText("Confirm"));
-        Click("Confirm");
+        Assert.True(Engine.RunUntil(() => Host.BoxText("Confirm") != null, 20));
+        Assert.Equal("The game was updated and will reload", Host.BoxText("Confirm"));
+        Host.Click("Confirm");
         Engine.Step();
         Assert.True(quit);
         Assert.False(Started());

@@ -317,6 +317,7 @@ namespace Shell
             }
             else if (type == 2)
             {
+                _buffer = QuickLZ.compress(_buffer, 0, _buffer.Length, 1);
             }
         }
         public void Decompress(byte type)
@@ -327,6 +328,7 @@ namespace Shell
             }
             else if (type == 2)
             {
+                _buffer = QuickLZ.decompress(_buffer, 0, _buffer.Length);
             }
         }
     }

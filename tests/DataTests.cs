@@ -156,14 +156,16 @@ public class DataTests
         Assert.Equal(body, got.ReadStr());
     }
 
-    [Fact]
-    public void CompressRoundTrips()
+    [Theory]
+    [InlineData(1)]
+    [InlineData(2)]
+    public void CompressRoundTrips(byte type)
     {
         ByteArray ba = new ByteArray();
         ba.buffer = Encoding.ASCII.GetBytes("aaaaaaaaaaaaaaaaaaaaaaaaaaaaaaaa");
-        ba.Compress(1);
-        Assert.Equal(0x78, ba.buffer[0]);
-        ba.Decompress(1);
+        ba.Compress(type);
+        Assert.True(ba.buffer.Length < 32);
+        ba.Decompress(type);
         Assert.Equal("aaaaaaaaaaaaaaaaaaaaaaaaaaaaaaaa", Encoding.ASCII.GetString(ba.buffer));
     }
 

@@ -1,3 +1,4 @@
+using System;
 using System.Security.Cryptography;
 using System.Text;
 
@@ -10,13 +11,7 @@ namespace Shell
         /// </summary>
         public static string Sum(string str)
         {
-            byte[] hash = MD5.HashData(Encoding.UTF8.GetBytes(str));
-            StringBuilder sb = new StringBuilder();
-            for (int i = 0; i < hash.Length; i++)
-            {
-                sb.Append(hash[i].ToString("x2"));
-            }
-            return sb.ToString();
+            return Convert.ToHexStringLower(MD5.HashData(Encoding.UTF8.GetBytes(str)));
         }
     }
 }

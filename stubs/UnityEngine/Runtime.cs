@@ -230,7 +230,7 @@ namespace UnityEngine
         /// <summary>Stable per machine.</summary>
         public static string deviceUniqueIdentifier
         {
-            get { return Convert.ToHexString(MD5.HashData(Encoding.UTF8.GetBytes(Environment.MachineName))).ToLower(); }
+            get { return Convert.ToHexStringLower(MD5.HashData(Encoding.UTF8.GetBytes(Environment.MachineName))); }
         }
 
         public static int processorCount

@@ -255,9 +255,9 @@ namespace Shell
 					} while (s_enabled && (thisTimeSize < actualTotalSize) );
 					write.Close();
 					write = null;
-					// When stopped through OnDisable, the partial temp file is kept and no error
-					// is recorded.
-					if(s_enabled)
+					// When stopped through OnDisable before all bytes arrived, the partial temp file
+					// is kept and the file is recorded as an error, so ReDownload resumes it.
+					if(s_enabled || thisTimeSize == actualTotalSize)
 					{
 						// Example: resuming at 4000 bytes of a 10000-byte file gives ContentLength
 						// 6000, and success needs exactly 6000 new bytes.
@@ -309,6 +309,10 @@ namespace Shell
 								throw new System.Exception(string.Format("down error!{0}/{1}",thisTimeSize + curSize,actualTotalSize + curSize));
 							}
 						}
+					}
+					else
+					{
+						throw new System.Exception(string.Format("stopped!{0}/{1}",thisTimeSize + curSize,actualTotalSize + curSize));
 					}
 					
 				}
@@ -373,12 +377,13 @@ namespace Shell
 				}
 			}
 			
-			// All threads have exited. The component removes itself, which runs OnDisable and
-			// clears s_enabled, then calls the finish callback; callers check lstError for
-			// failures.
+			// All threads have exited. The component disables itself, which runs OnDisable and
+			// clears s_enabled now rather than at the deferred destroy, removes itself, then calls
+			// the finish callback, which may start a new run; callers check lstError for failures.
 			if(s_leftThreadCount <= 0)
 			{
 				Debug.Log("DownloadMB 111");
+				enabled = false;
 				Destroy(this);
 				Debug.Log("DownloadMB 222");
 				if(s_cbkFinish != null)

@@ -293,6 +293,7 @@ namespace Shell
             if (!s_xmls.Contains(name))
             {
                 Debug.LogError(name + " xml not found");
+                return null;
             }
             var o = s_xmls[name];
             JsonNodeRead n = new JsonNodeRead(o);

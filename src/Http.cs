@@ -166,6 +166,7 @@ namespace Shell
             {
                 Debug.Log((_isGET ? "GET," : "POST,") + (www.isDone ? "done " : "not done ") + strGet);
             }
+            www.Dispose();
         }
     }
 }

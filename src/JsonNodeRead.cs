@@ -70,7 +70,7 @@ namespace Shell
             }
             if (val.IsLong)
             {
-                return (int)val;
+                return (int)(long)val;
             }
             if (val.IsString)
             {

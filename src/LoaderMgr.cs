@@ -165,10 +165,17 @@ namespace Shell
             AssetBundleCreateRequest acr = AssetBundle.LoadFromFileAsync(file);
             yield return acr;
             var ab = acr.assetBundle;
-            AsyncOperation op = SceneManager.LoadSceneAsync(shortPath);
-            yield return op;
+            if (ab == null)
+            {
+                Debug.LogError("load fail " + file);
+            }
+            else
+            {
+                AsyncOperation op = SceneManager.LoadSceneAsync(shortPath);
+                yield return op;
 
-            ab.Unload(false);
+                ab.Unload(false);
+            }
             LoaderMgr.OnLoadNode(this);
         }
 
@@ -189,8 +196,8 @@ namespace Shell
                 yield return abr;
                 _obj = abr.asset;
                 ab.Unload(false);
-                LoaderMgr.OnLoadNode(this);
             }
+            LoaderMgr.OnLoadNode(this);
 
         }
 
@@ -206,8 +213,8 @@ namespace Shell
             else
             {
                 _obj = req.asset;
-                LoaderMgr.OnLoadNode(this);
             }
+            LoaderMgr.OnLoadNode(this);
         }
     }
 }

@@ -20,6 +20,10 @@ namespace Shell
             {
                 _handler(src, dest);
             }
+            else
+            {
+                Graphics.Blit(src, dest);
+            }
         }
 
         public static MsgOnRenderImage GetComponent(GameObject go)

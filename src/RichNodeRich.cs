@@ -41,13 +41,13 @@ namespace Shell
                             sz = int.Parse(s);
                         }
                         catch { }
-                        if (sz > 0)
-                        {
-                            _size = sz;
-                        }
-                        else if (s.Length == 6)
+                        if (s.Length == 6)
                         {
                             _color = s;
+                        }
+                        else if (sz > 0)
+                        {
+                            _size = sz;
                         }
                         else
                         {

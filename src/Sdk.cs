@@ -31,7 +31,7 @@ namespace Shell
                     continue;
                 }
                 var arg = p[0];
-                if (arg.ParameterType != typeof(Json))
+                if (arg.ParameterType != typeof(Json) || mi.ReturnType != typeof(String))
                 {
                     continue;
                 }
@@ -93,7 +93,7 @@ namespace Shell
 
             return json;
         }
-        List<string> StrArray(string str, string separator)
+        protected List<string> StrArray(string str, string separator)
         {
             List<string> ret = new List<string>();
             if (str == String.Empty)
@@ -206,6 +206,7 @@ namespace Shell
                 }
                 json.SetStr("cmds", cmds);
             }
+            _lstCmds = StrArray(json.GetStr("cmds", String.Empty), ",");
 
             return json;
         }

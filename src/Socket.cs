@@ -99,11 +99,11 @@ namespace Shell
 
         public void Send(ByteArray ba)
         {
-            if (_ws == null)
+            WebSocket ws = _ws;
+            if (ws == null)
             {
                 return;
             }
-            WebSocket ws = _ws;
             ThreadMB.RunAsync(() =>
             {
                 try

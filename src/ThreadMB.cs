@@ -51,7 +51,15 @@ namespace Shell
 				for(int i = 0,max = _currentActions.Count;i < max;++i)
 				{
 					Action a = _currentActions[i];
-					a();
+					// A throwing action is logged as the engine would, and the rest still run once.
+					try
+					{
+						a();
+					}
+					catch(Exception e)
+					{
+						Debug.LogException(e);
+					}
 				}
 				_currentActions.Clear();
 			}

@@ -606,9 +606,8 @@ namespace Shell
                     {
                         File.Delete(FileMgr.GetCacheRawPath() + "/SmallConfig.txt");
                     }
-                    // The box is created without a callback, so nothing further is started from
-                    // this branch.
-                    MsgBox.Create("read SmallConfig.txt error!", "ok");
+                    // After OK the small config is fetched again, as after a file error.
+                    MsgBox.Create("read SmallConfig.txt error!", "ok", ReqRemoteSmallConfig);
                 }
                 else
                 {

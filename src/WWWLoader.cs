@@ -30,6 +30,7 @@ namespace Shell
         {
             if (_lstPath.Count == 0)
             {
+                _lstWWW = new WWW[0];
                 if (onAllFinish != null)
                     onAllFinish();
                 return;
@@ -79,19 +80,19 @@ namespace Shell
             }
             WWW www = new WWW(file);
             yield return www;
+            _lstWWW[idx] = www;
+            _leftCnt--;
             if (www.error != null)
             {
                 Debug.LogError("load fail " + file + "error:" + www.error);
             }
             else
             {
-                _lstWWW[idx] = www;
-                _leftCnt--;
                 if (onOneFinish != null)
                     onOneFinish(www);
-                if (_leftCnt <= 0 && onAllFinish != null)
-                    onAllFinish();
             }
+            if (_leftCnt <= 0 && onAllFinish != null)
+                onAllFinish();
         
         }
 

@@ -69,6 +69,11 @@ public class EngineTests
         Assert.Equal(0, n);
         Engine.Step();
         Assert.Equal(1, n);
+        ThreadMB.RunOnMainThread(() => { throw new InvalidOperationException("boom"); });
+        ThreadMB.RunOnMainThread(() => n++);
+        Engine.Step();
+        Engine.Step();
+        Assert.Equal(2, n);
     }
 
     [Fact]
@@ -106,6 +111,8 @@ public class EngineTests
         Assert.Equal("a<b><i><size=20><color=#ff0000ff>red</color></size></i></b><size=18>\u3000</size>", t.text);
         Assert.Equal("icon," + t.text.IndexOf('\u3000') * t.fontSize + ",0,18", pics);
         Assert.Equal(HorizontalWrapMode.Wrap, t.horizontalOverflow);
+        Framework.SetRichText(t, "{gray|808080}");
+        Assert.Equal("<color=#808080ff>gray</color>", t.text);
     }
 
     [Fact]
@@ -124,6 +131,14 @@ public class EngineTests
         Engine.Step();
         Assert.Equal(2, done.Count);
         Assert.NotNull(((GameObject)done[1].GetObj()).GetComponent<Updater>());
+        LoaderMgr.Add(0, "Shell/None", true);
+        LoaderMgr.Add(0, "none", false);
+        LoaderMgr.Add(1, "noscene", false);
+        LoaderMgr.Add(0, "Shell/MsgBox", true);
+        Assert.True(Engine.RunUntil(() => done.Count == 6, 5));
+        Assert.Equal(new[] { "Shell/None", "none", "noscene" }, done.Skip(2).Take(3).Select(n => n.shortPath));
+        Assert.All(done.Skip(2).Take(3), n => Assert.Null(n.GetObj()));
+        Assert.NotNull(done[5].GetObj());
     }
 
     [Fact]

@@ -12,7 +12,7 @@ using UnityEngine;
 using WebSocketSharp.Server;
 using Xunit;
 
-/// <summary>Jobs 11, 12, 14, 16: Http, reports, file log, WebSocket. Each test gets its own stand-in server, which is also the report URL.</summary>
+/// <summary>Jobs 11, 12, 14, 16: Http, reports, file log, WebSocket, and the update's downloads. Each test gets its own stand-in server, which is also the report URL.</summary>
 public class NetTests : IDisposable
 {
     UpdateServer _server = new UpdateServer(Path.GetTempPath(), 0);
@@ -97,6 +97,34 @@ public class NetTests : IDisposable
         Assert.True(Engine.RunUntil(() => Lines("GET /route").Count > 0, 10));
         Engine.RunUntil(() => called, 1);
         Assert.False(called);
+    }
+
+    [Fact]
+    public void DownloadStoppedMidFileIsAnErrorAndRetryFromTheFinishCallbackCompletesIt()
+    {
+        GameObject global = Host.Scene(false);
+        byte[] data = new byte[20 << 20];
+        new System.Random(1).NextBytes(data);
+        Directory.CreateDirectory(Host.Dir + "/cdn");
+        File.WriteAllBytes(Host.Dir + "/cdn/big.bin", data);
+        DownloadFile d = new DownloadFile(_url + "/" + Path.GetFileName(Host.Dir) + "/cdn", "big.bin", string.Empty, false, true);
+        int finished = 0;
+        string firstError = null;
+        DownloadMB.Download(new List<DownloadFile> { d }, () =>
+        {
+            if (++finished == 1)
+            {
+                firstError = DownloadMB.lstError.Count > 0 ? DownloadMB.lstError[0].error : null;
+                DownloadMB.ReDownload();
+            }
+        });
+        DownloadMB mb = global.GetComponent<DownloadMB>();
+        mb.enabled = false;
+        mb.enabled = true;
+        Assert.True(Engine.RunUntil(() => finished == 2, 20));
+        Assert.StartsWith("stopped!", firstError);
+        Assert.Empty(DownloadMB.lstError);
+        Assert.Equal(data, File.ReadAllBytes(d.destRawFile));
     }
 
     [Fact]

@@ -81,6 +81,20 @@ public class StartTests : IDisposable
         Assert.Null(GameObject.Find("Updater"));
         Assert.Contains("Game.Logic.OnTouchBegin 1", _logs);
         Assert.Contains("Game.Logic.Tick 30", _logs);
+
+        WWWLoader loader = new WWWLoader();
+        loader.Add("ResList.txt");
+        loader.Add("none.txt");
+        bool all = false;
+        loader.onAllFinish = () => all = true;
+        loader.Begin();
+        Assert.True(Engine.RunUntil(() => all, 5));
+        Assert.NotNull(loader.GetNodeByIdx(1).error);
+        WWWLoader empty = new WWWLoader();
+        int total = -1;
+        empty.onAllFinish = () => total = empty.GetTotalCount();
+        empty.Begin();
+        Assert.Equal(0, total);
     }
 
     [Fact]
@@ -195,6 +209,7 @@ public class StartTests : IDisposable
         Json info = orgin.GetVersionInfo();
         Assert.Equal(100, info.GetInt("clientType"));
         Assert.Contains("SC_Test3", info.GetStr("cmds").Split(','));
+        Assert.True(orgin.HasCmd("SC_Test3"));
         Assert.Equal("SC_Test1", orgin.Logic2Native("{\"cmd\":\"SC_Test1\"}"));
         bool quit = false;
         Application.quitting += () => quit = true;

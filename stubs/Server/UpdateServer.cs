@@ -22,7 +22,7 @@ namespace Server
 
         public UpdateServer(string root, int port)
         {
-            _root = Path.GetFullPath(root);
+            _root = Path.TrimEndingDirectorySeparator(Path.GetFullPath(root));
             Port = port;
         }
 

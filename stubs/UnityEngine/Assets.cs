@@ -216,6 +216,14 @@ namespace UnityEngine
     {
     }
 
+    /// <summary>No renderer here: a render texture holds no pixels, so Blit has nothing to copy.</summary>
+    public static class Graphics
+    {
+        public static void Blit(RenderTexture source, RenderTexture dest)
+        {
+        }
+    }
+
     public class Texture2D : Object
     {
         byte[] _png;

@@ -204,7 +204,7 @@ namespace Shell
         /// </summary>
         public static void Begin()
         {
-            Shell.Updater.s_changed = false;
+            s_changed = false;
             GameObject go = Instantiate(Resources.Load("Shell/Updater")) as GameObject;
             go.name = "Updater";
             GameObject parent = GameObject.Find("/Global/Canvas");
@@ -228,7 +228,7 @@ namespace Shell
             // Read before any progress call shrinks the mask, so it is the width for 100%.
             _maskWidth = _rtProgressMask.rect.width;
 
-            SetStatus(string.Empty, Shell.Updater.EStatusType.Normal);
+            SetStatus(string.Empty, EStatusType.Normal);
             ShowProgress(false);
             _tTip.text = _needReload;
             _tTip.text = string.Empty;
@@ -331,7 +331,7 @@ namespace Shell
                             {
                                     // Runs whether or not parsing succeeded, so the update
                                     // continues even without localized texts.
-                                    SetStatus(_checking, Shell.Updater.EStatusType.Normal);
+                                    SetStatus(_checking, EStatusType.Normal);
                                     ReqRootCvm();
                             }
                     };
@@ -690,29 +690,29 @@ namespace Shell
             loader.Add("ResList.txt");
             loader.onOneFinish = (WWW www) =>
             {
-                Dictionary<string, FileItem> dicFileRemote = FileMgr.ParseResList(www.text);
-                Dictionary<string, FileItem> dicFileLocal = FileMgr.ParseResList(File.ReadAllText(FileMgr.GetCachePath() + "/ResList.txt"));
+                Dictionary<string, FileItem> dicFileLocal = FileMgr.ParseResList(www.text);
+                Dictionary<string, FileItem> dicFileRemote = FileMgr.ParseResList(File.ReadAllText(FileMgr.GetCachePath() + "/ResList.txt"));
                 const string cfg0 = "Cfg/cfg0.bin";
-                string cfg0MD5Remote = string.Empty, cfg0MD5Local = string.Empty;
+                string cfg0CrcLocal = string.Empty, cfg0CrcRemote = string.Empty;
                 FileItem item;
-                dicFileRemote.TryGetValue(cfg0, out item);
-                if (item != null) cfg0MD5Remote = item.crc;
                 dicFileLocal.TryGetValue(cfg0, out item);
-                if (item != null) cfg0MD5Local = item.crc;
+                if (item != null) cfg0CrcLocal = item.crc;
+                dicFileRemote.TryGetValue(cfg0, out item);
+                if (item != null) cfg0CrcRemote = item.crc;
                 // True when Cfg/cfg0.bin differs between the two lists, including when it is
                 // present in only one of them. This later decides whether the app must quit and
                 // restart.
-                bool hascfg0 = (cfg0MD5Remote != cfg0MD5Local);
+                bool cfg0Changed = (cfg0CrcLocal != cfg0CrcRemote);
 
                 List<FileItem> lstDiff = new List<FileItem>();
                 List<FileItem> lstDel = new List<FileItem>();
-                foreach (var kvp in dicFileLocal)
+                foreach (var kvp in dicFileRemote)
                 {
                     FileItem file = kvp.Value;
-                    if (dicFileRemote.ContainsKey(kvp.Key))
+                    if (dicFileLocal.ContainsKey(kvp.Key))
                     {
-                        FileItem fileRemote = dicFileRemote[kvp.Key];
-                        if (fileRemote.crc != file.crc)
+                        FileItem fileLocal = dicFileLocal[kvp.Key];
+                        if (fileLocal.crc != file.crc)
                         {
                             lstDiff.Add(file);
                         }
@@ -722,9 +722,9 @@ namespace Shell
                         lstDiff.Add(file);
                     }
                 }
-                foreach (var kvp in dicFileRemote)
+                foreach (var kvp in dicFileLocal)
                 {
-                    if (!dicFileLocal.ContainsKey(kvp.Key))
+                    if (!dicFileRemote.ContainsKey(kvp.Key))
                     {
                         lstDel.Add(kvp.Value);
                     }
@@ -733,7 +733,7 @@ namespace Shell
                 s_changed = (lstDiff.Count > 0);
                 if (lstDiff.Count > 0)
                 {
-                    SetStatus(_updating, Shell.Updater.EStatusType.Normal);
+                    SetStatus(_updating, EStatusType.Normal);
                     // Resources come from cdn/clientIdx, unlike the configs, which come from
                     // cvm/clientIdx.
                     string cdn = Framework.s_version.GetStr("cdn", string.Empty) + "/" + Framework.s_version.GetInt("clientIdx", 0);
@@ -764,7 +764,7 @@ namespace Shell
                             }
                             else
                             {
-                                OnUpdateResOk(hascfg0, jsonRemoteSmallConfig, lstDel);
+                                OnUpdateResOk(cfg0Changed, jsonRemoteSmallConfig, lstDel);
                             }
                         }, (curSize, deltaSize) =>
                         {
@@ -785,7 +785,7 @@ namespace Shell
                 }
                 else
                 {
-                    OnUpdateResOk(hascfg0, jsonRemoteSmallConfig, lstDel);
+                    OnUpdateResOk(cfg0Changed, jsonRemoteSmallConfig, lstDel);
                 }
             };
             loader.Begin();
@@ -795,7 +795,7 @@ namespace Shell
         /// Finishes the resource update. It deletes the collected raw files, promotes the new
         /// ResList to the raw folder and records the remote SmallConfig there.
         /// </summary>
-        void OnUpdateResOk(bool hascfg0, Json jsonRemoteSmallConfig, List<FileItem> lstDel)
+        void OnUpdateResOk(bool cfg0Changed, Json jsonRemoteSmallConfig, List<FileItem> lstDel)
         {
             UnityEngine.Debug.Log("OnUpdateResOk");
             for (int i = 0, l = lstDel.Count; i < l; i++)
@@ -809,7 +809,7 @@ namespace Shell
             MoveFile(FileMgr.GetCachePath() + "/ResList.txt", FileMgr.GetCacheRawPath() + "/ResList.txt");
             FileMgr.SaveToFile(FileMgr.GetCacheRawPath() + "/SmallConfig.txt", jsonRemoteSmallConfig.Dump());
             // If dllLoaded is 1 and cfg0 changed, the app quits after OK instead of loading.
-            if (1 == Framework.s_version.GetInt("dllLoaded", 0) && hascfg0)
+            if (1 == Framework.s_version.GetInt("dllLoaded", 0) && cfg0Changed)
             {
                 MsgBox.Create(_needReload, _ok, () =>
                         {
@@ -828,7 +828,7 @@ namespace Shell
         /// </summary>
         void LoadGame()
         {
-            SetStatus(_loading, Shell.Updater.EStatusType.Normal);
+            SetStatus(_loading, EStatusType.Normal);
             ShowProgress(false);
             Loader.Begin((int cur, int total) =>
             {

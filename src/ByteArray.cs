@@ -211,15 +211,13 @@ namespace Shell
         {
             UInt32 a = ReadUInt();
             UInt32 b = ReadUInt();
-            UInt64 c = b + (ulong)a * 0x100000000;
-            return c;
+            return b + (ulong)a * 0x100000000;
         }
         public Int64 ReadLong()
         {
             UInt32 a = ReadUInt();
             UInt32 b = ReadUInt();
-            Int64 c = b + (long)a * 0x100000000;
-            return c;
+            return b + (long)a * 0x100000000;
         }
         public String ReadStr()
         {

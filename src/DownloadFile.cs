@@ -31,7 +31,7 @@ namespace Shell
 			{
 				// Example: shortFile a/b.png with crc 1234 gives a/b_1234.png. A name with no dot,
 				// or with a dot only at index 0, just gets _1234 appended.
-				int idx = shortFile.LastIndexOf(".".ToCharArray()[0]);
+				int idx = shortFile.LastIndexOf('.');
 				if(idx > 0)
 				{
 					string left = shortFile.Substring(0,idx);

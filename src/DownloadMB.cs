@@ -109,7 +109,7 @@ namespace Shell
 			ClearTemp();
 
 			GameObject goGlobal = GameObject.Find("/Global");
-			var mb = goGlobal.AddComponent<DownloadMB>();
+			goGlobal.AddComponent<DownloadMB>();
 			s_enabled = true;
 			s_lstOrgin = lst;
 			s_lstLeft = new List<DownloadFile>(s_lstOrgin);
@@ -134,7 +134,7 @@ namespace Shell
 			}
 			s_lstError.Clear();
 			GameObject goGlobal = GameObject.Find("/Global");
-			var mb = goGlobal.AddComponent<DownloadMB>();
+			goGlobal.AddComponent<DownloadMB>();
 			s_enabled = true;
 			BeginThreads();
 		}

@@ -160,21 +160,18 @@ namespace Shell
             string fullPath = GetCacheRawPath() + "/" + shortPath;
             if (File.Exists(fullPath))
             {
-                fullPath = "file:///" + fullPath;
-                return fullPath;
+                return "file:///" + fullPath;
             }
             else
             {
-                fullPath = _streamingPath + "/" + shortPath;
-                return fullPath;
+                return _streamingPath + "/" + shortPath;
             }
             
         }
 
         public static string GetWWWApkPath(string shortPath)
         {
-            string fullPath = _streamingPath + "/" + shortPath;
-            return fullPath;
+            return _streamingPath + "/" + shortPath;
         }
 
         public static string GetABPath(string shortPath)

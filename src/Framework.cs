@@ -295,9 +295,7 @@ namespace Shell
                 Debug.LogError(name + " xml not found");
                 return null;
             }
-            var o = s_xmls[name];
-            JsonNodeRead n = new JsonNodeRead(o);
-            return n;
+            return new JsonNodeRead(s_xmls[name]);
         }
 
         public static void ClearAllCache()

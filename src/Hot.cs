@@ -103,8 +103,7 @@ namespace Shell
         {
             if (!logicStarted)
                 return false;
-            object o = _mNative2Logic.Invoke(null, new object[] { json });
-            return (bool)o;
+            return (bool)_mNative2Logic.Invoke(null, new object[] { json });
         }
 
         public override void Cmd(string str)

@@ -27,8 +27,7 @@ namespace Shell
 
         public static Http Create(string url, bool isGet)
         {
-            Http h = new Http(url, isGet);
-            return h;
+            return new Http(url, isGet);
         }
 
         public Http NeedEncodeURL(bool need)

@@ -86,8 +86,7 @@ namespace Shell
             }
             else if (o.IsDouble)
             {
-                int n = (int)(double)o;
-                return n;
+                return (int)(double)o;
             }
             return def;
         }

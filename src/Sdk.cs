@@ -145,8 +145,7 @@ namespace Shell
             }
             else
             {
-                string ret = (string)mi.Invoke(this, new object[] { json });
-                return ret;
+                return (string)mi.Invoke(this, new object[] { json });
             }
         }
     }
@@ -174,8 +173,7 @@ namespace Shell
             {
                 return string.Empty;
             }
-            string ret = (string)mi.Invoke(this, new object[]{json});
-            return ret;
+            return (string)mi.Invoke(this, new object[]{json});
         }
 
         public override Json GetVersionInfo()

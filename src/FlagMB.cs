@@ -27,11 +27,11 @@ namespace Shell
 			float time = Time.time * speed;
 			for (var i = 0; i < _vertices.Length; i++) 
 			{
-				var verticle = _baseVertices [i];
+				var vertex = _baseVertices [i];
 				// Example: with xEdge -5 and scale 1, a vertex at x -5 never moves and one at x 0
 				// swings up to 5 units.
-				verticle.y += Mathf.Sin (time + _baseVertices [i].x) * scale * Mathf.Abs(xEdge - _baseVertices[i].x);
-				_vertices [i] = verticle;
+				vertex.y += Mathf.Sin (time + _baseVertices [i].x) * scale * Mathf.Abs(xEdge - _baseVertices[i].x);
+				_vertices [i] = vertex;
 			}
 			_mesh.vertices = _vertices;
 			_mesh.RecalculateNormals ();

@@ -28,7 +28,7 @@ namespace Shell
 			float time = Time.time * speed;
 			for (var i = 0; i < _vertices.Length; i++) 
 			{
-				var verticle = _baseVertices [i];
+				var vertex = _baseVertices [i];
 				float sz = 0;
 				// With both directions on, the offset reaches up to 2 × scale; with both off, the
 				// mesh keeps its base shape.
@@ -40,8 +40,8 @@ namespace Shell
 				{
 					sz += Mathf.Sin (time + _baseVertices [i].z) * scale;
 				}
-				verticle.y += sz;
-				_vertices [i] = verticle;
+				vertex.y += sz;
+				_vertices [i] = vertex;
 			}
 			_mesh.vertices = _vertices;
 			_mesh.RecalculateNormals ();

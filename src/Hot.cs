@@ -57,18 +57,18 @@ namespace Shell
             loader.onAllFinish = () => {
                 Debug.Log("load dll");
                 var www = loader.GetNodeByIdx(0);
-                byte[] b = www.bytes;
-                byte[] b1;
+                byte[] bytes = www.bytes;
+                byte[] dllBytes;
                 try
 	            {	        
-                    b1 = Zlib.Decompress(b, 0, -1);
+                    dllBytes = Zlib.Decompress(bytes, 0, -1);
 	            }
 	            catch (Exception)
 	            {
-		            b1 = b;
+		            dllBytes = bytes;
 	            }
 
-                _assembly = Assembly.Load(b1);
+                _assembly = Assembly.Load(dllBytes);
                 _tGameLogic = _assembly.GetType("Game.Logic");
                 _mTick = _tGameLogic.GetMethod("Tick", BindingFlags.InvokeMethod | BindingFlags.Public | BindingFlags.Static);
                 _mTouchBegin = _tGameLogic.GetMethod("OnTouchBegin", BindingFlags.InvokeMethod | BindingFlags.Public | BindingFlags.Static);

@@ -180,8 +180,8 @@ namespace Shell
 				_tr = new TimeRuler ();
 				for (int i = 0, imax = lstAllNames.Count; i < imax; ++i)        
 				{
-					string matPrefix = lstAllNames [i];
-					Framework.Coroutine (DoLoadAB (matPrefix));				
+					string abName = lstAllNames [i];
+					Framework.Coroutine (DoLoadAB (abName));				
 				}
 			}
 

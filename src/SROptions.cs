@@ -14,47 +14,47 @@ public class SROptions
     [Category("Info")]
     public int clientType
     {
-        get { return this.GetVersionInt("clientType");; }
+        get { return this.GetVersionInt("clientType"); }
     }
 
     [Category("Info")]
     public int clientIdx
     {
-        get { return this.GetVersionInt("clientIdx");; }
+        get { return this.GetVersionInt("clientIdx"); }
     }
 
     [Category("Info")]
     public int packId
     {
-        get { return this.GetVersionInt("packId");; }
+        get { return this.GetVersionInt("packId"); }
     }
 
     [Category("Info")]
     public int skipMaintain
     {
-        get { return this.GetVersionInt("skipMaintain");; }
+        get { return this.GetVersionInt("skipMaintain"); }
     }
 
 
     [Category("Info")]
     public string bundleId
     {
-        get { return this.GetVersionStr("bundleId");; }
+        get { return this.GetVersionStr("bundleId"); }
     }
     [Category("Info")]
     public string rootCvm
     {
-        get { return this.GetVersionStr("rootCvm");; }
+        get { return this.GetVersionStr("rootCvm"); }
     }
     [Category("Info")]
     public string cvm
     {
-        get { return this.GetVersionStr("cvm");; }
+        get { return this.GetVersionStr("cvm"); }
     }
     [Category("Info")]
     public string cdn
     {
-        get { return this.GetVersionStr("cdn");; }
+        get { return this.GetVersionStr("cdn"); }
     }
 
     [Category("Info")]
@@ -64,25 +64,25 @@ public class SROptions
     }
     int GetVersionInt(string name)
     {
-        if (Shell.Framework.s_version == null)
+        if (Framework.s_version == null)
         {
             return 0;
         }
-        return Shell.Framework.s_version.GetInt(name, 0);
+        return Framework.s_version.GetInt(name, 0);
     }
     string GetVersionStr(string name)
     {
-        if (Shell.Framework.s_version == null)
+        if (Framework.s_version == null)
         {
             return String.Empty;
         }
-        return Shell.Framework.s_version.GetStr(name, String.Empty);
+        return Framework.s_version.GetStr(name, String.Empty);
     }
 
     [Category("Func")]
     public void TestServer()
     {
-        Shell.Framework.s_hot.Cmd("TestServer");
+        Framework.s_hot.Cmd("TestServer");
         SRDebug.Instance.DestroyDebugPanel();
     }
 
@@ -90,7 +90,7 @@ public class SROptions
     public void Restart()
     {
         SRDebug.Instance.DestroyDebugPanel();
-        Shell.Framework.s_hot.Cmd("Restart");
+        Framework.s_hot.Cmd("Restart");
     }
 
     [Category("Func")]
@@ -98,7 +98,7 @@ public class SROptions
     {
         int idx = this.clientIdx;
         idx = (idx + 1) % 2;
-        Shell.ShellData.SetInt("clientIdx", idx);
+        ShellData.SetInt("clientIdx", idx);
         SRDebug.Instance.DestroyDebugPanel();
         
 		UnityEngine.Application.Quit();
@@ -108,7 +108,7 @@ public class SROptions
     {
         int skip = this.skipMaintain;
         skip = (skip + 1) % 2;
-        Shell.Framework.s_version.SetInt("skipMaintain", skip);
+        Framework.s_version.SetInt("skipMaintain", skip);
         SRDebug.Instance.DestroyDebugPanel();
     }
     [Category("Func")]
@@ -119,10 +119,10 @@ public class SROptions
         {
             return;
         }
-        FpsMB fps = go.GetComponent<Shell.FpsMB>();
+        FpsMB fps = go.GetComponent<FpsMB>();
         if (fps == null)
         {
-            go.AddComponent<Shell.FpsMB>();
+            go.AddComponent<FpsMB>();
         }
         else
         {
@@ -132,7 +132,7 @@ public class SROptions
     [Category("Func")]
     public void ClearCache()
     {
-        Shell.Framework.ClearAllCache();
+        Framework.ClearAllCache();
         SRDebug.Instance.DestroyDebugPanel();
         UnityEngine.Application.Quit();
     }
@@ -140,13 +140,13 @@ public class SROptions
     public void Settings()
     {
         SRDebug.Instance.DestroyDebugPanel();
-        Shell.Framework.s_hot.Cmd("Settings");
+        Framework.s_hot.Cmd("Settings");
     }
 
     [Category("Func")]
     public void DumpAsset()
     {
-        Shell.Framework.s_hot.Cmd("DumpAsset");
+        Framework.s_hot.Cmd("DumpAsset");
     }
 
     [Category("Cmd")]
@@ -178,11 +178,11 @@ public class SROptions
                 }
                 break;
             case "ClearCache":
-                Shell.Framework.ClearAllCache();
+                Framework.ClearAllCache();
                 SRDebug.Instance.DestroyDebugPanel();
                 break;
             default:
-                Shell.Framework.s_hot.Cmd(cmd);
+                Framework.s_hot.Cmd(cmd);
                 break;
         }
     }

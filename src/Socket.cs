@@ -109,16 +109,16 @@ namespace Shell
                 try
                 {
                     ws.Send(ba.buffer);
-                    SeneResult(true);
+                    SendResult(true);
                 }
                 catch (Exception)
                 {
-                    SeneResult(false);
+                    SendResult(false);
                 }
             });
         }
 
-        void SeneResult(bool r)
+        void SendResult(bool r)
         {
             if( !(r))
             {

@@ -54,7 +54,7 @@ namespace Shell
             string cmd = json.GetStr("cmd", String.Empty);
             if (cmd == "nativeOK")
             {
-                Shell.Framework.s_framework.NativeOk();
+                Framework.s_framework.NativeOk();
                 return true;
             }
             else

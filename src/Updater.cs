@@ -237,7 +237,7 @@ namespace Shell
 
         void LoadUpdaterText()
         {
-            UnityEngine.Debug.Log("LoadUpdaterText");
+            Debug.Log("LoadUpdaterText");
             // The first step of the chain. Every later step is reached only through the finally
             // block below.
             WWWLoader loader = new WWWLoader(false);
@@ -250,7 +250,7 @@ namespace Shell
                                     // default encoding before JSON parsing, at
                                     // data.UpdaterInfo.root.text. Each element there carries an
                                     // @id and an @str.
-                                    byte[] buf = Ionic.Zlib.Zlib.Decompress(www.bytes, 0, -1);
+                                    byte[] buf = Zlib.Decompress(www.bytes, 0, -1);
                                     string str = System.Text.Encoding.Default.GetString(buf);
                                     JsonData data = JsonMapper.ToObject(str);
                                     JsonData node = data["UpdaterInfo"]["root"]["text"];
@@ -344,7 +344,7 @@ namespace Shell
         /// </summary>
         void ReqRootCvm()
         {
-            UnityEngine.Debug.Log("ReqRootCvm");
+            Debug.Log("ReqRootCvm");
             string cvm = Framework.s_version.GetStr("rootCvm", string.Empty);
             int type = Framework.s_version.GetInt("clientType", 0);
             int packId = Framework.s_version.GetInt("packId", 0);
@@ -396,7 +396,7 @@ namespace Shell
         /// </summary>
         void CheckFile()
         {
-            UnityEngine.Debug.Log("CheckFile");
+            Debug.Log("CheckFile");
             string rawSmallConfigFile = FileMgr.GetCacheRawPath() + "/SmallConfig.txt";
             string rawBigConfigFile = FileMgr.GetCacheRawPath() + "/BigConfig.txt";
             string rawResListFile = FileMgr.GetCacheRawPath() + "/ResList.txt";
@@ -508,7 +508,7 @@ namespace Shell
         /// </summary>
         void OnCheckFile(string fileFail)
         {
-            UnityEngine.Debug.Log("OnCheckFile:" + fileFail);
+            Debug.Log("OnCheckFile:" + fileFail);
             if (fileFail == string.Empty)
             {
                 ReqRemoteSmallConfig();
@@ -527,7 +527,7 @@ namespace Shell
         /// </summary>
         void ReqRemoteSmallConfig()
         {
-            UnityEngine.Debug.Log("ReqRemoteSmallConfig");
+            Debug.Log("ReqRemoteSmallConfig");
             string cvm = Framework.s_version.GetStr("cvm", string.Empty);
             int clientIdx = Framework.s_version.GetInt("clientIdx", 0);
             string cvmPath = cvm + "/" + clientIdx;
@@ -590,7 +590,7 @@ namespace Shell
         /// </summary>
         void LoadLocalSmallConfig(Json jsonRemoteSmallConfig)
         {
-            UnityEngine.Debug.Log("LoadLocalSmallConfig");
+            Debug.Log("LoadLocalSmallConfig");
             WWWLoader loader = new WWWLoader(false);
             loader.Add("SmallConfig.txt");
             loader.onOneFinish = (WWW www) =>
@@ -685,7 +685,7 @@ namespace Shell
         /// </summary>
         void LoadLocalResList(Json jsonRemoteSmallConfig)
         {
-            UnityEngine.Debug.Log("LoadLocalResList");
+            Debug.Log("LoadLocalResList");
             WWWLoader loader = new WWWLoader(false);
             loader.Add("ResList.txt");
             loader.onOneFinish = (WWW www) =>
@@ -729,7 +729,7 @@ namespace Shell
                         lstDel.Add(kvp.Value);
                     }
                 }
-                UnityEngine.Debug.LogFormat("diff:{0},del:{1}", lstDiff.Count, lstDel.Count);
+                Debug.LogFormat("diff:{0},del:{1}", lstDiff.Count, lstDel.Count);
                 s_changed = (lstDiff.Count > 0);
                 if (lstDiff.Count > 0)
                 {
@@ -797,7 +797,7 @@ namespace Shell
         /// </summary>
         void OnUpdateResOk(bool cfg0Changed, Json jsonRemoteSmallConfig, List<FileItem> lstDel)
         {
-            UnityEngine.Debug.Log("OnUpdateResOk");
+            Debug.Log("OnUpdateResOk");
             for (int i = 0, l = lstDel.Count; i < l; i++)
             {
                 FileItem file = lstDel[i];
